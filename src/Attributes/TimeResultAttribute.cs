@@ -1,0 +1,42 @@
+using System;
+using System.Web.Mvc;
+using EVVEVAN.Common.Web.Mvc.Attributes;
+using System.Runtime.Caching;
+namespace EVVEVAN.Common.Web.Mvc.Attributes
+{
+    /// <summary>
+    /// Times action methods per controller and action. It does so only when constructed with true;
+    /// otherwise both hooks return at once.
+    /// </summary>
+    public class TimeResultAttribute : ActionFilterAttribute
+    {
+        private long _startTicks;
+        private readonly bool _timeResult;
+
+        public TimeResultAttribute(bool timeResult = false)
+        {
+            _timeResult = timeResult;
+        }
+
+        public override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            if(!_timeResult) return;
+            // Ticks are 100-nanosecond units.
+            _startTicks = DateTime.Now.Ticks;
+        }
+
+        public override void OnActionExecuted(ActionExecutedContext filterContext)
+        {
+            if (!_timeResult) return;
+            var endTicks = DateTime.Now.Ticks;
+            var result = endTicks - _startTicks;
+            // e.g. 2,500,000 ticks gives a TotalMilliseconds of 250.
+            var timeSpan = new TimeSpan(result);
+
+            var returnValue = timeSpan.TotalMilliseconds;
+            // The controller and action route values must be present. Both are lowercased for the
+            // cache key.
+            TimeResultCache.AddTimeResult(returnValue, filterContext.RouteData.Values["controller"].ToString().ToLower(), filterContext.RouteData.Values["action"].ToString().ToLower());
+        }
+    }
+}

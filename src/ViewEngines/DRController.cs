@@ -1,0 +1,6 @@
+using System.Web.Mvc;
+
+namespace EVVEVAN.Common.Web.Mvc.ViewEngines {
+    public class DRController : Controller {
+    }
+}
