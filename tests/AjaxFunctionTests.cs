@@ -31,6 +31,16 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
             Assert.Equal("/app/Shop/Edit/5?name=a%20%26b", RunNode("console.log((" + function + ")(5, 'a &b'))"));
         }
 
+        [Fact]
+        public void Client_url_function_takes_the_name_that_MVC_routes_to()
+        {
+            var html = new SiteRequest("Shop/Index").Html<object>(null);
+
+            Assert.Equal("/app/Shop/find?term=%40term", html.GenerateClientAjaxUrlFunctionFor<ShopController>("Search").RequestUrl);
+            Assert.Equal("/app/Shop/List?page=%40page", html.GenerateClientAjaxUrlFunctionFor<ShopController>("ListAsync").RequestUrl);
+            Assert.Throws<InvalidOperationException>(() => html.GenerateClientAjaxUrlFunctionFor<ShopController>("Helper"));
+        }
+
         private static string RunNode(string script)
         {
             var node = Process.Start(new ProcessStartInfo("node")

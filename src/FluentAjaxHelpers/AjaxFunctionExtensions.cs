@@ -27,7 +27,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
            var methodCall = typeof(TController).GetMethod(action);
            RouteValueDictionary routeValues = new RouteValueDictionary();
            routeValues.Add("Controller", controllerName);
-           routeValues.Add("Action", action);
+           routeValues.Add("Action", GetTargetActionName(methodCall));
 
            var parameters = GetParametersFromExpressionToDictionary(methodCall);
 

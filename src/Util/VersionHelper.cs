@@ -129,7 +129,7 @@ namespace EVVEVAN.Common.Web.Mvc.Util
         public static IHtmlString PrintVersionString<T>(this HtmlHelper<T> helper, int hashSubStringLength = 40)
         {
             CheckInitialization();
-            if(hashSubStringLength > 40 && hashSubStringLength < 6)
+            if(hashSubStringLength > 40 || hashSubStringLength < 6)
                 throw new ArgumentOutOfRangeException("hashSubStringLength", "must be be between 6 and 40");
 
             if (!string.IsNullOrEmpty(_gitHubRoot))
