@@ -31,6 +31,7 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
 
         private readonly string[][] Headers;
         public string RemoteAddress = "127.0.0.1";
+        public int Port = 80;
         public readonly NameValueCollection ResponseHeaders = new NameValueCollection();
         public readonly MemoryStream Body = new MemoryStream();
         public readonly HttpContext Context;
@@ -69,12 +70,19 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
         }
 
         /// <summary>
-        /// Runs the action through MVC's controller and invoker, filters included, and ends the
-        /// response as ASP.NET does at the end of a request.
+        /// Runs the action through MVC's controller and invoker, filters included, then End.
         /// </summary>
         public string Run(IController controller)
         {
             controller.Execute(RequestContext);
+            return End();
+        }
+
+        /// <summary>
+        /// Ends the response as ASP.NET does at the end of a request, and gives its body.
+        /// </summary>
+        public string End()
+        {
             typeof(HttpResponse).GetMethod("Flush", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null)
                 .Invoke(Context.Response, new object[] { true });
             return Encoding.UTF8.GetString(Body.ToArray());
@@ -103,6 +111,11 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
         public override string GetRemoteAddress()
         {
             return RemoteAddress;
+        }
+
+        public override int GetLocalPort()
+        {
+            return Port;
         }
 
         public override string MapPath(string virtualPath)
