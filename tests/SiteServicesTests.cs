@@ -89,15 +89,22 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
             var asked = 0;
             new Thread(() =>
                            {
-                               while (true)
+                               try
                                {
-                                   var context = host.GetContext();
-                                   asked++;
-                                   var redirects = context.Request.HttpMethod == "XEXCHANGEREDIRECT" && context.Request.Url.AbsolutePath == "/assets/img/logo.png";
-                                   context.Response.StatusCode = redirects ? 302 : 404;
-                                   if (redirects)
-                                       context.Response.RedirectLocation = "http://cdn.test/logo.png";
-                                   context.Response.Close();
+                                   while (true)
+                                   {
+                                       var context = host.GetContext();
+                                       asked++;
+                                       var redirects = context.Request.HttpMethod == "XEXCHANGEREDIRECT" && context.Request.Url.AbsolutePath == "/assets/img/logo.png";
+                                       context.Response.StatusCode = redirects ? 302 : 404;
+                                       if (redirects)
+                                           context.Response.RedirectLocation = "http://cdn.test/logo.png";
+                                       context.Response.Close();
+                                   }
+                               }
+                               catch (Exception)
+                               {
+                                   // the host is closed
                                }
                            }) { IsBackground = true }.Start();
             var url = new SiteRequest("Home/Index") { Port = port }.Url;
