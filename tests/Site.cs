@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -9,6 +8,7 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
+using EVVEVAN.Common.Web.Mvc.ViewEngines;
 
 namespace EVVEVAN.Common.Web.Mvc.Tests
 {
@@ -57,7 +57,7 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
 
         public HtmlHelper<TModel> Html<TModel>(TModel model)
         {
-            var controllerContext = new ControllerContext(RequestContext, new EmptyController());
+            var controllerContext = new ControllerContext(RequestContext, new DRController());
             var viewData = new ViewDataDictionary<TModel>(model);
             var viewContext = new ViewContext(controllerContext, new WebFormView(controllerContext, "~/View.aspx"), viewData,
                                               new TempDataDictionary(), new StringWriter());
@@ -136,10 +136,6 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
         public override void SendResponseFromMemory(byte[] data, int length)
         {
             Body.Write(data, 0, length);
-        }
-
-        private class EmptyController : Controller
-        {
         }
     }
 }
