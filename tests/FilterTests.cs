@@ -29,7 +29,7 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
                     items["RESTClientLog"] = new List<Dictionary<string, object>>
                                                  {
                                                      new Dictionary<string, object> { { "StatusCode", 200 }, { "DurationInMS", 120L }, { "Url", "/api/a" }, { "Message", "OK" } },
-                                                     new Dictionary<string, object> { { "StatusCode", 404 }, { "DurationInMS", 5L }, { "Url", "/api/b" }, { "Message", "Not Found" } }
+                                                     new Dictionary<string, object> { { "StatusCode", 404 }, { "DurationInMS", 5L }, { "Url", "/api/b?page=2&size=5" }, { "Message", "Not Found" } }
                                                  };
                 }
                 return Content("page");
@@ -105,14 +105,15 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
         public void Trace_on_writes_the_rest_calls_and_their_total_after_the_page()
         {
             Assert.Equal("page\n<pre style=\"font-family: Courier, monospace\">\n" +
-                         "200    120ms  /api/a [OK]\n404      5ms  /api/b [Not Found]\nTotal: 125ms\n</pre>\n",
+                         "200    120ms  /api/a [OK]\n404      5ms  /api/b?page=2&amp;size=5 [Not Found]\nTotal: 125ms\n</pre>\n",
                          Request("Traced", "trace=on").Run(new PagesController()));
         }
 
         [Fact]
-        public void Without_trace_on_nothing_is_written()
+        public void Without_trace_on_or_from_another_machine_nothing_is_written()
         {
             Assert.Equal("page", Request("Traced", "trace=off").Run(new PagesController()));
+            Assert.Equal("page", new SiteRequest("Pages/Traced", "trace=on") { RemoteAddress = "192.168.0.9" }.Run(new PagesController()));
         }
 
         [Fact]
@@ -123,6 +124,20 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
             var timing = TimeResultCache.GetAll().Single(t => t.ControllerName == "pages" && t.ActionName == "timed");
             Assert.True(timing.MinTotalMilliseconds >= 15);
             Assert.Equal(1, timing.Occurrences);
+        }
+
+        [Fact]
+        public void Time_result_times_overlapping_requests_apart()
+        {
+            var attribute = new TimeResultAttribute(true);
+            var first = Request("Overlapped").RequestContext;
+
+            attribute.OnActionExecuting(new ActionExecutingContext { RequestContext = first });
+            Thread.Sleep(20);
+            attribute.OnActionExecuting(new ActionExecutingContext { RequestContext = Request("Other").RequestContext });
+            attribute.OnActionExecuted(new ActionExecutedContext { RequestContext = first });
+
+            Assert.True(TimeResultCache.GetAll().Single(t => t.ActionName == "overlapped").MinTotalMilliseconds >= 15);
         }
 
         [Fact]

@@ -18,6 +18,11 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
             public string Last { get; set; }
         }
 
+        public class Shipment
+        {
+            public Order Order { get; set; }
+        }
+
         private static HtmlHelper<Order> Html()
         {
             return new SiteRequest("Shop/Index").Html(new Order { Buyer = new Person() });
@@ -48,8 +53,8 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
         public void Virtual_form_submit_link_names_the_form_members()
         {
             Assert.Equal("<a href=\"javascript:void(0);\" onclick=\"DRMVCCommon.AjaxManager.virtualFormSubmit($(this), &quot;/app/Shop/Save&quot;, " +
-                         "&quot;box&quot;, [&quot;first&quot;,&quot;last&quot;]);\">Save</a>",
-                         Html().DRVirtualFormSubmitLink("Save", "box", new { action = "Save" }, null, "first", "last"));
+                         "&quot;box&quot;, [&quot;first&quot;,&quot;last&quot;]);\">Save &amp; close</a>",
+                         Html().DRVirtualFormSubmitLink("Save & close", "box", new { action = "Save" }, null, "first", "last"));
         }
 
         [Fact]
@@ -65,8 +70,8 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
         {
             Assert.Equal("<a class=\"x\" href=\"javascript:void(0);\" onclick=\"DRMvcIntegration.AjaxManager.performRequest({&quot;RequestUrl&quot;:" +
                          "&quot;/app/Shop/Edit&quot;,&quot;RequestMethod&quot;:&quot;Get&quot;,&quot;RecipientContainer&quot;:null," +
-                         "&quot;ProcessLoaderID&quot;:null},$(this))\">Edit</a>",
-                         Html().LinkTo(new { action = "Edit" }, "Edit", new { @class = "x" }).ToString());
+                         "&quot;ProcessLoaderID&quot;:null},$(this))\">Edit &amp; view</a>",
+                         Html().LinkTo(new { action = "Edit" }, "Edit & view", new { @class = "x" }).ToString());
         }
 
         [Fact]
@@ -77,6 +82,11 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
             Assert.StartsWith("<input onclick=\"DRMvcIntegration.AjaxManager.virtualFormSubmit({&quot;FormMembers&quot;:[&quot;Buyer_First&quot;,&quot;Buyer_Last&quot;]," +
                               "&quot;RequestUrl&quot;:&quot;/app/Shop/Save&quot;,&quot;RequestMethod&quot;:&quot;Post&quot;", button);
             Assert.EndsWith(" type=\"button\" value=\"Save\"></input>", button);
+            Assert.Contains("[&quot;Buyer_First&quot;,&quot;Buyer_Last&quot;]",
+                            new SiteRequest("Shop/Index").Html(new Order()).FormSubmitButtonFor(m => m.Buyer, new { action = "Save" }, "Save").ToString());
+            Assert.Contains("[&quot;Order_Buyer_First&quot;,&quot;Order_Buyer_Last&quot;]",
+                            new SiteRequest("Shop/Index").Html(new Shipment { Order = Html().ViewData.Model })
+                                .FormSubmitButtonFor(m => m.Order.Buyer, new { action = "Save" }, "Save").ToString());
         }
 
         [Fact]

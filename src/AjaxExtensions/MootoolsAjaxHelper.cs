@@ -100,7 +100,7 @@ namespace EVVEVAN.Common.Web.Mvc.AjaxExtensions
             // Serialized as a JSON array of names, e.g. ["first","last"].
             string formMembersJson = serializer.Serialize(formMembers);
 
-            TagBuilder tagBuilder = new TagBuilder("a") { InnerHtml = !string.IsNullOrEmpty(linkText) ? linkText : string.Empty };
+            TagBuilder tagBuilder = new TagBuilder("a") { InnerHtml = !string.IsNullOrEmpty(linkText) ? HttpUtility.HtmlEncode(linkText) : string.Empty };
             tagBuilder.MergeAttributes(new RouteValueDictionary(htmlAttributes));
             tagBuilder.MergeAttribute("href", "javascript:void(0);");
             // virtualUrl and targetElement are placed inside double quotes as given. The member

@@ -8,8 +8,8 @@ using System.Web.Mvc;
 namespace EVVEVAN.Common.Web.Mvc.Attributes
 {
     /// <summary>
-    /// When the query string has trace=on, appends a log of the REST client calls to the rendered
-    /// output.
+    /// When the query string of a local request has trace=on, appends a log of the REST client calls
+    /// to the rendered output.
     /// </summary>
     public class RESTClientTraceAttribute : ActionFilterAttribute
     {
@@ -17,7 +17,7 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
         {
             base.OnResultExecuted(filterContext);
 
-            if (filterContext.HttpContext.Request.QueryString["trace"] == "on")
+            if (filterContext.HttpContext.Request.QueryString["trace"] == "on" && filterContext.HttpContext.Request.IsLocal)
             {
                 if (filterContext.HttpContext.Items.Contains("RESTClientLog"))
                 {
@@ -35,7 +35,7 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
                         {
                             // {1,5} right-aligns the duration in five characters, e.g. "  120ms".
                             response.Write(string.Format("{0:###}  {1,5}ms  {2} [{3}]\n", log["StatusCode"],
-                                                         log["DurationInMS"], log["Url"], log["Message"]));
+                                                         log["DurationInMS"], HttpUtility.HtmlEncode(log["Url"]), HttpUtility.HtmlEncode(log["Message"])));
                         }
 
                         // The cast requires DurationInMS to be stored as a boxed long.

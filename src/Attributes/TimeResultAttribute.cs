@@ -10,7 +10,6 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
     /// </summary>
     public class TimeResultAttribute : ActionFilterAttribute
     {
-        private long _startTicks;
         private readonly bool _timeResult;
 
         public TimeResultAttribute(bool timeResult = false)
@@ -21,15 +20,16 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
         public override void OnActionExecuting(ActionExecutingContext filterContext)
         {
             if(!_timeResult) return;
-            // Ticks are 100-nanosecond units.
-            _startTicks = DateTime.Now.Ticks;
+            // Ticks are 100-nanosecond units. Kept in the request's Items, as all requests share
+            // this attribute.
+            filterContext.HttpContext.Items[this] = DateTime.Now.Ticks;
         }
 
         public override void OnActionExecuted(ActionExecutedContext filterContext)
         {
             if (!_timeResult) return;
             var endTicks = DateTime.Now.Ticks;
-            var result = endTicks - _startTicks;
+            var result = endTicks - (long)filterContext.HttpContext.Items[this];
             // e.g. 2,500,000 ticks gives a TotalMilliseconds of 250.
             var timeSpan = new TimeSpan(result);
 

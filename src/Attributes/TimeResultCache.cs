@@ -16,6 +16,8 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
 
         public static void AddTimeResult(double totalMilliseconds, string controllerName, string actionName)
         {
+            // One sample at a time, as the read, remove and add below must not interleave.
+            lock (Cache)
             try
             {
                 string key = controllerName + actionName;

@@ -57,9 +57,11 @@ namespace EVVEVAN.Common.Web.Mvc.Extensions
                     resultUrl = response.Headers["Location"];
                 }
             }
-            catch (WebException)
+            catch (WebException ex)
             {
                 // Error statuses and connection failures both count as no redirect.
+                if (ex.Response != null)
+                    ex.Response.Close();
                 resultUrl = null;
             }
 

@@ -54,7 +54,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
             var actionName = methodInfo.Name;
 
             if (methodInfo.IsDefined(typeof(NonActionAttribute), true)) {
-                throw new InvalidOperationException(string.Format(CultureInfo.CurrentUICulture, "Can't call a non action", actionName));
+                throw new InvalidOperationException(string.Format(CultureInfo.CurrentUICulture, "Can't call a non action: {0}", actionName));
             }
 
             var aliasedActionAttribute = methodInfo.GetCustomAttributes(typeof(ActionNameAttribute), true).OfType<ActionNameAttribute>().FirstOrDefault();
@@ -66,7 +66,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
                     return actionName.Substring(0, actionName.Length - "Async".Length);
                 }
                 if (actionName.EndsWith("Completed", StringComparison.OrdinalIgnoreCase)) {
-                    throw new InvalidOperationException(string.Format(CultureInfo.CurrentUICulture, "Can't call completed method", actionName));
+                    throw new InvalidOperationException(string.Format(CultureInfo.CurrentUICulture, "Can't call completed method: {0}", actionName));
                 }
             }
 

@@ -59,9 +59,9 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
             var propertyExpressionText = ExpressionHelper.GetExpressionText(expression);
             var ajaxFormMembers = new List<string>();
 
-            foreach (var child in property.GetType().GetProperties())
+            foreach (var child in (property != null ? property.GetType() : typeof(TProperty)).GetProperties())
             {
-                var propertyPath = (propertyExpressionText.Length > 0 ? propertyExpressionText + "_" : "") + child.Name;
+                var propertyPath = (propertyExpressionText.Length > 0 ? propertyExpressionText.Replace('.', '_') + "_" : "") + child.Name;
                 ajaxFormMembers.Add(propertyPath);
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq.Expressions;
+using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using System.Web.Script.Serialization;
@@ -25,7 +26,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
             var serialized = serializer.Serialize(this);
             var builder = new TagBuilder("a")
             {
-                InnerHtml = (!String.IsNullOrEmpty(LinkText) ? LinkText : String.Empty)
+                InnerHtml = (!String.IsNullOrEmpty(LinkText) ? HttpUtility.HtmlEncode(LinkText) : String.Empty)
             };
             builder.MergeAttribute("onclick", String.Format("DRMvcIntegration.AjaxManager.performRequest({0},$(this))", serialized));
             builder.MergeAttribute("href", "javascript:void(0);");

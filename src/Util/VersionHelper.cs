@@ -99,9 +99,9 @@ namespace EVVEVAN.Common.Web.Mvc.Util
             {
                 var jsonSerializer = new JavaScriptSerializer();
 
-                var versionFileStream = new StreamReader(filename);
-
-                var json = jsonSerializer.Deserialize<VersionModel>(versionFileStream.ReadToEnd());
+                VersionModel json;
+                using (var versionFileStream = new StreamReader(filename))
+                    json = jsonSerializer.Deserialize<VersionModel>(versionFileStream.ReadToEnd());
 
                 var parsedRemote = Regex.Match(json.Remote, @".+@(?<host>.+):(?<orgAndRepo>.+/.+).git");
 
