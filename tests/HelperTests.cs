@@ -85,7 +85,7 @@ namespace EVVEVAN.Common.Web.Mvc.Tests
             Assert.Contains("[&quot;Buyer_First&quot;,&quot;Buyer_Last&quot;]",
                             new SiteRequest("Shop/Index").Html(new Order()).FormSubmitButtonFor(m => m.Buyer, new { action = "Save" }, "Save").ToString());
             Assert.Contains("[&quot;Order_Buyer_First&quot;,&quot;Order_Buyer_Last&quot;]",
-                            new SiteRequest("Shop/Index").Html(new Shipment { Order = Html().ViewData.Model })
+                            new SiteRequest("Shop/Index").Html(new Shipment { Order = new Order { Buyer = new Person() } })
                                 .FormSubmitButtonFor(m => m.Order.Buyer, new { action = "Save" }, "Save").ToString());
         }
 
