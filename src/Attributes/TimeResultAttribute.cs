@@ -29,9 +29,9 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
         {
             if (!_timeResult) return;
             var endTicks = DateTime.Now.Ticks;
-            var result = endTicks - (long)filterContext.HttpContext.Items[this];
+            var elapsedTicks = endTicks - (long)filterContext.HttpContext.Items[this];
             // e.g. 2,500,000 ticks gives a TotalMilliseconds of 250.
-            var timeSpan = new TimeSpan(result);
+            var timeSpan = new TimeSpan(elapsedTicks);
 
             var returnValue = timeSpan.TotalMilliseconds;
             // The controller and action route values must be present. Both are lowercased for the

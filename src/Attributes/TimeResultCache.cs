@@ -110,13 +110,13 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
         {
             try
             {
-                var retn = new List<TimeResultCacheDto>();
+                var results = new List<TimeResultCacheDto>();
                 List<KeyValuePair<string, object>> cache = Cache.ToList();
                 if (cache.Any())
                 {
-                    retn.AddRange(cache.Select(valuePair => ((TimeResultCacheDto)valuePair.Value)));
+                    results.AddRange(cache.Select(valuePair => ((TimeResultCacheDto)valuePair.Value)));
                 }
-                return retn;
+                return results;
             }
             catch (Exception)
             {

@@ -29,7 +29,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
            routeValues.Add("Controller", controllerName);
            routeValues.Add("Action", GetTargetActionName(methodCall));
 
-           var parameters = GetParametersFromExpressionToDictionary(methodCall);
+           var parameters = GetParameterNames(methodCall);
 
            foreach (var parm in parameters) {
                 // Each parameter becomes a literal "@name" route value, e.g. id gives "@id".
@@ -77,7 +77,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
         /// <summary>
         /// Parameter names in declaration order. The list is empty for a method without parameters.
         /// </summary>
-        private static IEnumerable<string> GetParametersFromExpressionToDictionary(MethodInfo call)
+        private static IEnumerable<string> GetParameterNames(MethodInfo call)
         {
             var parms = call.GetParameters();
             List<string> resultList = new List<string>();

@@ -7,17 +7,17 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
         /// <summary>
         /// Defaults to ReplaceInner.
         /// </summary>
-        public static AjaxManifest InjectInto(this AjaxManifest ajaxManfest, string containerId)
+        public static AjaxManifest InjectInto(this AjaxManifest ajaxManifest, string containerId)
         {
-            return InjectInto(ajaxManfest, containerId, InjectionPolicy.ReplaceInner);
+            return InjectInto(ajaxManifest, containerId, InjectionPolicy.ReplaceInner);
         }
 
-        public static AjaxManifest InjectInto(this AjaxManifest ajaxManfest, string containerId, InjectionPolicy injectionPolicy)
+        public static AjaxManifest InjectInto(this AjaxManifest ajaxManifest, string containerId, InjectionPolicy injectionPolicy)
         {
             // Replaces any earlier container and stores the policy by its enum name. It returns
             // the same instance so calls can chain.
-            ajaxManfest.RecipientContainer = new AjaxContainer{ContainerID = containerId, InjectionPolicy = injectionPolicy.ToString()};
-            return ajaxManfest;
+            ajaxManifest.RecipientContainer = new AjaxContainer{ContainerID = containerId, InjectionPolicy = injectionPolicy.ToString()};
+            return ajaxManifest;
         }
 
     }

@@ -22,9 +22,9 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
         public override string ToString()
         {
             var serializer = new JavaScriptSerializer();
-            string serializedRecipientList = serializer.Serialize(this);
+            string serialized = serializer.Serialize(this);
             // Produces a call expression for an event attribute, where $(this) is the element.
-            return string.Format("DRMvcIntegration.AjaxManager.performRequest({0},$(this))", serializedRecipientList);
+            return string.Format("DRMvcIntegration.AjaxManager.performRequest({0},$(this))", serialized);
         }
 
 

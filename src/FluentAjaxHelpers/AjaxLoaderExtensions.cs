@@ -8,10 +8,10 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
         /// Sets the loader on the same instance and returns it for chaining. A later call
         /// overwrites the id.
         /// </summary>
-        public static AjaxManifest ActivatesLoader(this AjaxManifest ajaxManfest, string loaderId)
+        public static AjaxManifest ActivatesLoader(this AjaxManifest ajaxManifest, string loaderId)
         {
-            ajaxManfest.ProcessLoaderID = loaderId;
-            return ajaxManfest;
+            ajaxManifest.ProcessLoaderID = loaderId;
+            return ajaxManifest;
         }
     }
 }

@@ -100,8 +100,8 @@ namespace EVVEVAN.Common.Web.Mvc.Util
                 var jsonSerializer = new JavaScriptSerializer();
 
                 VersionModel json;
-                using (var versionFileStream = new StreamReader(filename))
-                    json = jsonSerializer.Deserialize<VersionModel>(versionFileStream.ReadToEnd());
+                using (var versionFileReader = new StreamReader(filename))
+                    json = jsonSerializer.Deserialize<VersionModel>(versionFileReader.ReadToEnd());
 
                 var parsedRemote = Regex.Match(json.Remote, @".+@(?<host>.+):(?<orgAndRepo>.+/.+).git");
 
@@ -179,15 +179,15 @@ namespace EVVEVAN.Common.Web.Mvc.Util
         {
             CheckInitialization();
 
-            var x = helper.Content(url);
+            var contentUrl = helper.Content(url);
             var tag = "cache_bust=" + (_hasHash ? _hash.Substring(0, _hash.Length < 8 ? _hash.Length : 8) : _buildTime.Ticks.ToString());
 
-            if (x.IndexOf("?", System.StringComparison.Ordinal) >= 0)
+            if (contentUrl.IndexOf("?", StringComparison.Ordinal) >= 0)
             {
-                return x + "&" + tag;
+                return contentUrl + "&" + tag;
             }
 
-            return x + "?" + tag;
+            return contentUrl + "?" + tag;
         }
     }
 }
