@@ -12,7 +12,7 @@ namespace EVVEVAN.Common.Web.Mvc
         {
             var relativePath = context.Request.FilePath;
             var absPath = context.Server.MapPath(relativePath);
-            var fileText = "";
+            string fileText;
             using (var reader = new StreamReader(absPath)) {
                 fileText = reader.ReadToEnd().Replace("~/", context.Request.ApplicationPath + (!context.Request.ApplicationPath.EndsWith("/") ? "/" : ""));
             }

@@ -19,8 +19,7 @@ namespace EVVEVAN.Common.Web.Mvc.AjaxExtensions
         public static string AjaxUrl(this HtmlHelper htmlHelper, object routeValues)
         {
             RouteValueDictionary valDict = new RouteValueDictionary(routeValues);
-            string path = RouteTable.Routes.GetVirtualPath(htmlHelper.ViewContext.RequestContext, valDict).VirtualPath;
-            return path;
+            return RouteTable.Routes.GetVirtualPath(htmlHelper.ViewContext.RequestContext, valDict).VirtualPath;
         }
 
         public static string AjaxLink(this HtmlHelper htmlHelper, string linkText, string targetElement, object routeValues, object htmlAttributes)
@@ -82,8 +81,7 @@ namespace EVVEVAN.Common.Web.Mvc.AjaxExtensions
         {
 
             RouteValueDictionary valDict = new RouteValueDictionary(RouteValues);
-            var data = RouteTable.Routes.GetVirtualPath(null,null, valDict);
-            return data.VirtualPath;
+            return RouteTable.Routes.GetVirtualPath(null,null, valDict).VirtualPath;
         }
 
         public static string GetVirtualUrl(this HtmlHelper helper, object RouteValues)

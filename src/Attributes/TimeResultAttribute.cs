@@ -1,6 +1,5 @@
 using System;
 using System.Web.Mvc;
-using EVVEVAN.Common.Web.Mvc.Attributes;
 using System.Runtime.Caching;
 namespace EVVEVAN.Common.Web.Mvc.Attributes
 {
@@ -33,10 +32,9 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
             // e.g. 2,500,000 ticks gives a TotalMilliseconds of 250.
             var timeSpan = new TimeSpan(elapsedTicks);
 
-            var returnValue = timeSpan.TotalMilliseconds;
             // The controller and action route values must be present. Both are lowercased for the
             // cache key.
-            TimeResultCache.AddTimeResult(returnValue, filterContext.RouteData.Values["controller"].ToString().ToLower(), filterContext.RouteData.Values["action"].ToString().ToLower());
+            TimeResultCache.AddTimeResult(timeSpan.TotalMilliseconds, filterContext.RouteData.Values["controller"].ToString().ToLower(), filterContext.RouteData.Values["action"].ToString().ToLower());
         }
     }
 }

@@ -12,7 +12,7 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
     /// </summary>
     public class TimeResultCache
     {
-        private static readonly System.Runtime.Caching.ObjectCache Cache = new MemoryCache("TimeResultMemoryCache");
+        private static readonly ObjectCache Cache = new MemoryCache("TimeResultMemoryCache");
 
         public static void AddTimeResult(double totalMilliseconds, string controllerName, string actionName)
         {
@@ -29,8 +29,7 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
                     // Removed first because ObjectCache.Add does not overwrite an existing key.
                     Cache.Remove(key);
                     
-                    var current =  result.AverageMilliseconds;
-                    var currentMs = current * result.Occurrences;
+                    var currentMs = result.AverageMilliseconds * result.Occurrences;
                     int newCount = result.Occurrences + 1;
                     // Rebuilds the mean from the old average times its count. e.g. average 100
                     // over 3 calls plus a new 200 gives (300 + 200) / 4 = 125.
@@ -81,7 +80,7 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
                     
                 }
             }
-            catch (System.Exception)
+            catch (Exception)
             {
                 
             }
@@ -114,7 +113,7 @@ namespace EVVEVAN.Common.Web.Mvc.Attributes
                 List<KeyValuePair<string, object>> cache = Cache.ToList();
                 if (cache.Any())
                 {
-                    results.AddRange(cache.Select(valuePair => ((TimeResultCacheDto)valuePair.Value)));
+                    results.AddRange(cache.Select(valuePair => (TimeResultCacheDto)valuePair.Value));
                 }
                 return results;
             }

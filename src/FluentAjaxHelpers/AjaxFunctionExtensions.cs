@@ -40,9 +40,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
            string url = htmlHelper.RouteCollection.GetVirtualPath(htmlHelper.ViewContext.RequestContext, routeValues).VirtualPath;
 
 
-           var item = new AjaxFunctionManifest(url, HttpVerbs.Get, parameters);
-
-           return item;
+           return new AjaxFunctionManifest(url, HttpVerbs.Get, parameters);
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
         {
             var serializer = new JavaScriptSerializer();
 
-            var outputString = "";
+            string template;
 
             var asm = Assembly.GetExecutingAssembly();
 
@@ -35,7 +35,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
             {
                 var reader = new StreamReader(stream);
 
-                outputString = reader.ReadToEnd();
+                template = reader.ReadToEnd();
             }
 
             var paramString = "";
@@ -52,9 +52,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
 
             // {0} gets the parameter list, {1} the JSON array of names and {2} the URL as given.
             // Replace changes every occurrence in the template.
-            var finalString = outputString.Replace("{0}",paramString).Replace("{1}", serializedparamString).Replace("{2}", this.RequestUrl);
-
-            return finalString;
+            return template.Replace("{0}",paramString).Replace("{1}", serializedparamString).Replace("{2}", this.RequestUrl);
         }
     }
 }

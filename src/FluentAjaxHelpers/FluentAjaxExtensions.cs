@@ -91,8 +91,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers
             {
                 foreach (PropertyDescriptor prop in TypeDescriptor.GetProperties(values))
                 {
-                    object obj2 = prop.GetValue(values);
-                    dictionary[prop.Name] = obj2;
+                    dictionary[prop.Name] = prop.GetValue(values);
                 }
             }
             return dictionary;

@@ -24,8 +24,7 @@ namespace EVVEVAN.Common.Web.Mvc.FluentAjaxHelpers {
             var dictionary = new Dictionary<string, object>(StringComparer.Ordinal);
             if (values != null) {
                 foreach (PropertyDescriptor prop in TypeDescriptor.GetProperties(values)) {
-                    object obj2 = prop.GetValue(values);
-                    dictionary[prop.Name] = obj2;
+                    dictionary[prop.Name] = prop.GetValue(values);
                 }
             }
             return dictionary;

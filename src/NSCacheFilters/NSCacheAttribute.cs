@@ -26,8 +26,7 @@ namespace EVVEVAN.Common.Web.Mvc.NSCacheFilters
             if (Duration <= 0)
                 return;
 
-            var span = TimeSpan.FromSeconds(Duration);
-            cachePolicy.SetMaxAge(span);
+            cachePolicy.SetMaxAge(TimeSpan.FromSeconds(Duration));
 
             cachePolicy.SetSlidingExpiration(true);
 

@@ -24,9 +24,7 @@ namespace EVVEVAN.Common.Web.Mvc.ViewEngines {
         }
 
         private string[] CreateLocationFormats(ControllerContext controllerContext) {
-            var locationFormats = SelectView(controllerContext).ToArray();
-
-            return locationFormats;
+            return SelectView(controllerContext).ToArray();
         }
 
         protected override string[] CreatePartialViewLocationFormats(ControllerContext controllerContext) {
